@@ -5,11 +5,11 @@ using System.Drawing;
 using System.Drawing.Printing;
 using System.Printing;
 using System.Threading;
-using MSWBasicUtils;
+using SELVAROBasicUtils;
 using ZXing;
 using ZXing.QrCode;
 using System.IO;
-using MSWData.MSWArtikli;
+using SELVAROData.SELVAROArtikli;
 
 namespace GalriDex.Prijem
 {

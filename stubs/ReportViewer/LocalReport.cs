@@ -184,7 +184,7 @@ namespace Microsoft.Reporting.WinForms
         }
 
         /// <summary>
-        /// A PDF of A4 pages in Helvetica; text outside Latin-1 becomes '?'.
+        /// A PDF of A4 pages in Helvetica; text outside Latin-1 is replaced.
         /// </summary>
         private static byte[] Pdf(List<List<string>> pages)
         {

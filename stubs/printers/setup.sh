@@ -9,7 +9,8 @@ if ! command -v mono >/dev/null || ! command -v cupsd >/dev/null || ! command -v
 fi
 install -m 0700 "$(dirname "$0")/standin" /usr/lib/cups/backend/standin
 pgrep -x cupsd >/dev/null || cupsd
-until lpstat -r >/dev/null 2>&1; do sleep 1; done
+until lpstat -r | grep -q "scheduler is running"; do sleep 1; done
+install -d -m 0755 /var/spool/standin
 for printer in Labels Reports; do
     lpadmin -p $printer -E -v standin:/var/spool/standin/$printer
 done

@@ -32,15 +32,14 @@ namespace GalriDex.AAA
         protected override void OnBeginPrint(PrintEventArgs e)
         {
             base.OnBeginPrint(e);
-            var novo = new List<MemoryStream>();
+            stranice = new List<MemoryStream>();
             Warning[] upozorenja;
             report.Render("Image", null, (name, extension, encoding, mimeType, willSeek) =>
             {
                 var stream = new MemoryStream();
-                novo.Add(stream);
+                stranice.Add(stream);
                 return stream;
             }, out upozorenja);
-            stranice = novo;
             trenutnaStranica = 0;
         }
 

@@ -121,7 +121,7 @@ namespace GalriDex.Tests
 
             var posao = Stampaj(deklaracija);
 
-            Assert.StartsWith(new SBPLPrinterDeklaracija().initStampe() + ESC + "A" + ESC + ESC + "PS" + ESC + "%1" + ESC + "H0020" + ESC + "V0310" + ESC + "B3030508600123456789", posao);
+            Assert.StartsWith(new SBPLPrinterDeklaracija().initStampe() + ESC + "A" + ESC + "PS" + ESC + "%1" + ESC + "H0020" + ESC + "V0310" + ESC + "B3030508600123456789", posao);
             Assert.Contains(ESC + "L0102" + ESC + "XSSvjecica", posao);
             Assert.Contains(ESC + "V0171" + ESC + "L0101" + ESC + "SProizvodac filtera" + ESC, posao);
             Assert.Contains(ESC + "V0196" + ESC + "L0101" + ESC + "Sd.o.o. Beograd" + ESC, posao);

@@ -66,8 +66,7 @@ namespace GalriDex.Porudzbine
                     rdlcFile = new FileInfo(Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location) + "\\Porudzbine\\ListaZaPakovanje" + reportPostfix + ".rdlc");
                     if (rdlcFile.Exists)
                     {
-                        // If reading the file fails, the report is left without a definition
-                        // instead of falling back to the embedded one.
+                        // If reading the file fails, the outer catch reports the file.
                         try
                         {
                             using (var stream = rdlcFile.OpenRead())
@@ -77,6 +76,7 @@ namespace GalriDex.Porudzbine
                         }
                         catch (Exception)
                         {
+                            throw;
                         }
                     }
                     else
@@ -97,8 +97,7 @@ namespace GalriDex.Porudzbine
                 }
                 catch (Exception)
                 {
-                    // Only errors outside the inner try blocks reach this point, such as a failing
-                    // path lookup.
+                    // A failing path lookup or override file reaches this point.
                     throw new Exception("Ne mogu da učitam RDLC fajl: '" + rdlcFile?.FullName + "', za jezik: " + jezik + ".");
                 }
 

@@ -203,6 +203,7 @@ namespace GalriDex.Prijem
                     // Shrinks the font from 12 pt in 1 pt steps and stops at 6 pt at the smallest.
                     while (size.Width >= width && tf.Size > 6)
                     {
+                        if (tf != targetFont) { tf.Dispose(); }
                         tf = new Font(targetFont.FontFamily, targetFont.Size - (cnt += 1), targetFont.Style);
                         size = e.Graphics.MeasureString(u.ime, tf);
                     }
@@ -214,6 +215,7 @@ namespace GalriDex.Prijem
                         // prored * 2 is 4, which puts the name about 1 mm below the barcode.
                         e.Graphics.DrawString(u.ime, tf, Brushes.Black, leftRuler + (bounds.Width - size.Width) / 2, topRuler + prored * 2);
                     }
+                    if (tf != targetFont) { tf.Dispose(); }
 
                     _currentPage++;
                 }
@@ -258,9 +260,9 @@ namespace GalriDex.Prijem
         protected override void Dispose(bool disposing)
         {
             base.Dispose(disposing);
-            if (!disposing)
+            if (!this.disposing)
             {
-                disposing = true;
+                this.disposing = true;
 
                 if (korisnici != null)
                 {

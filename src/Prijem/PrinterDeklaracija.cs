@@ -252,15 +252,12 @@ namespace GalriDex.Prijem
             return (int)Math.Round(inches / 0.01);                            // HoInch offsets
         }
 
-        /// <summary>
-        /// The parameter shadows the disposing field, so the field is never set.
-        /// </summary>
         protected override void Dispose(bool disposing)
         {
             base.Dispose(disposing);
-            if (!disposing)
+            if (!this.disposing)
             {
-                disposing = true;
+                this.disposing = true;
                 if (deklaracije != null)
                 {
                     deklaracije.Clear();

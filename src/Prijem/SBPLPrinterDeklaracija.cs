@@ -106,7 +106,7 @@ namespace GalriDex.Prijem
 
                 // After the barcode the code sets ESC %0, which differs from the ESC %1 set for
                 // the barcode, before the text fields are laid out.
-                imgStr += ESC + "A\u001B";
+                imgStr += ESC + "A";
                 imgStr += ESC + "PS";
                 if (dd.barkodstr != null)
                 {

@@ -123,25 +123,25 @@ namespace GalriDex.Prijem
                 }
                 // Characters are transliterated to ASCII, keeping the text to plain ASCII
                 // characters.
-                imgStr += ESC + "H0198" + ESC + "V0123" + ESC + "L0101" + ESC + "M" + skiniNasaSL(dd.artikalno);
+                imgStr += ESC + "H0198" + ESC + "V0123" + ESC + "L0101" + ESC + font3 + skiniNasaSL(dd.artikalno);
                 if (!dd.deljena)
                 {
                     imgStr += ESC + "H0081" + ESC + "V0014" + ESC + "L0102" + ESC + font1  + skiniNasaSL(dd.artikal);
-                    imgStr += ESC + "H0081" + ESC + "V0123" + ESC + "L0101" + ESC + font1 + "Kataloski br:";
-                    imgStr += ESC + "H0081" + ESC + "V0147" + ESC + "L0101" + ESC + font1 + "Primena:";
+                    imgStr += ESC + "H0081" + ESC + "V0123" + ESC + "L0101" + ESC + font1 + H_katbr;
+                    imgStr += ESC + "H0081" + ESC + "V0147" + ESC + "L0101" + ESC + font1 + H_primena;
                     imgStr += ESC + "H0164" + ESC + "V0147" + ESC + "L0101" + ESC + font1  + skiniNasaSL(dd.primena);
-                    imgStr += ESC + "H0081" + ESC + "V0171" + ESC + "L0101" + ESC + font1 + "Proizvodjac:";
+                    imgStr += ESC + "H0081" + ESC + "V0171" + ESC + "L0101" + ESC + font1 + H_proizv;
                     imgStr += ESC + "H0190" + ESC + "V0171" + ESC + "L0101" + ESC + font2 + proizvodjac1;
                     if (proizvodjac2 != null)
                     {
                         imgStr += ESC + "H0190" + ESC + "V0196" + ESC + "L0101" + ESC + font2 + proizvodjac2;
                     }
-                    imgStr += ESC + "H0081" + ESC + "V0220" + ESC + "L0101" + ESC + font1 + "Zemlja porekla:";
+                    imgStr += ESC + "H0081" + ESC + "V0220" + ESC + "L0101" + ESC + font1 + H_zemlja;
                     imgStr += ESC + "H0220" + ESC + "V0220" + ESC + "L0101" + ESC + font1  + skiniNasaSL(dd.zemlja);
-                    imgStr += ESC + "H0081" + ESC + "V0245" + ESC + "L0101" + ESC + font1  + "Rok upotrebe neogranicen";
-                    imgStr += ESC + "H0081" + ESC + "V0269" + ESC + "L0101" + ESC + font1 + "Uvoznik:";
-                    imgStr += ESC + "H0156" + ESC + "V0269" + ESC + "L0102" + ESC + font1b + "Ferdinand Syteza South East";
-                    imgStr += ESC + "H0156" + ESC + "V0293" + ESC + "L0102" + ESC + font1b + "NOVI GRAD Primerna 12";
+                    imgStr += ESC + "H0081" + ESC + "V0245" + ESC + "L0101" + ESC + font1  + C_RokUpo;
+                    imgStr += ESC + "H0081" + ESC + "V0269" + ESC + "L0101" + ESC + font1 + H_uvoznik;
+                    imgStr += ESC + "H0156" + ESC + "V0269" + ESC + "L0102" + ESC + font1b + uvoznik1;
+                    imgStr += ESC + "H0156" + ESC + "V0293" + ESC + "L0102" + ESC + font1b + uvoznik2;
 
                 }
 
@@ -156,8 +156,7 @@ namespace GalriDex.Prijem
                 {
                     n_brojKopija = dd.brojKopija;
                 }
-                int nnnn = n_brojKopija;
-                imgStr += ESC + "Q" + nnnn.ToString();
+                imgStr += ESC + "Q" + n_brojKopija.ToString();
                 imgStr += ESC + "Z";
             }
             return imgStr;
@@ -189,13 +188,13 @@ namespace GalriDex.Prijem
             {
                 if (instr.Length > charP)
                 {
-                    int flanka = instr.Substring(0, charP).LastIndexOf(' ');
+                    int poslednjiRazmak = instr.Substring(0, charP).LastIndexOf(' ');
                     // A space at index 0 would leave an empty first line, so it falls through to
                     // the hard cut.
-                    if (flanka > 0)
+                    if (poslednjiRazmak > 0)
                     {
-                        outstr1 = instr.Substring(0, flanka);
-                        outstr2 = instr.Substring(flanka).TrimStart();
+                        outstr1 = instr.Substring(0, poslednjiRazmak);
+                        outstr2 = instr.Substring(poslednjiRazmak).TrimStart();
                     }
                     else
                     {

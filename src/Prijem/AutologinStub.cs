@@ -163,23 +163,23 @@ namespace GalriDex.Prijem
                 topRuler = bounds.Top + e.PageSettings.Margins.Top + topLeftOffset + topOffset;
                 printWidth = e.PageBounds.Width - leftRuler * 2;
 
-                if (!kodovi.ContainsKey((int)u.uID))
+                if (!kodovi.ContainsKey(u.uID))
                 {
                     // Barcode payload is the login and the password joined by "|".
                     string stringzabarkod = u.login + "|" + u.pass;
 
                     var barcode = generisiBarkod(stringzabarkod, printWidth);
-                    kodovi.Add((int)u.uID, barcode);
+                    kodovi.Add(u.uID, barcode);
                 }
 
-                if (kodovi.TryGetValue((int)u.uID, out barcodedata))
+                if (kodovi.TryGetValue(u.uID, out barcodedata))
                 {
                     e.Graphics.Clear(Color.White);
 
                     int width = bounds.Width;
                     int height = 0;
 
-                    using (System.IO.MemoryStream ms = new MemoryStream(barcodedata))
+                    using (MemoryStream ms = new MemoryStream(barcodedata))
                     using (Bitmap bitmap = new Bitmap(ms))
                     {
                         width = bounds.Width;
@@ -192,7 +192,7 @@ namespace GalriDex.Prijem
 
                         // Centers the image vertically and overwrites the earlier topRuler. For
                         // example, (157 - 66) / 2 = 45.5 rounds to 46.
-                        topRuler = Convert.ToInt32(Math.Round(((double)bounds.Height - (double)height) / 2, 0));
+                        topRuler = Convert.ToInt32(Math.Round(((double)bounds.Height - height) / 2, 0));
                         e.Graphics.DrawImage(bitmap, new Rectangle(leftRuler, topRuler, width, height));
                         // topRuler now points just below the image, where the name goes.
                         topRuler += height;
@@ -210,7 +210,7 @@ namespace GalriDex.Prijem
 
 
                     // A name still wider than the page at the smallest size is not drawn.
-                    if (size.Width < (float)bounds.Width)
+                    if (size.Width < bounds.Width)
                     {
                         // prored * 2 is 4, which puts the name about 1 mm below the barcode.
                         e.Graphics.DrawString(u.ime, tf, Brushes.Black, leftRuler + (bounds.Width - size.Width) / 2, topRuler + prored * 2);

@@ -117,8 +117,8 @@ namespace GalriDex.Prijem
                 string txt;
                 SizeF txtsz, txtsz2 ;
                 Font font = font_a7n;
-                                // The page background is cleared to white before drawing the text.
-                                e.Graphics.Clear(Color.White);
+                // The page background is cleared to white before drawing the text.
+                e.Graphics.Clear(Color.White);
                 //red 1
                 txt = "OPIS ARTIKLA: ";
                 txtsz = e.Graphics.MeasureString(txt, font);

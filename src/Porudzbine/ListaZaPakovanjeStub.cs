@@ -67,16 +67,9 @@ namespace GalriDex.Porudzbine
                     if (rdlcFile.Exists)
                     {
                         // If reading the file fails, the outer catch reports the file.
-                        try
+                        using (var stream = rdlcFile.OpenRead())
                         {
-                            using (var stream = rdlcFile.OpenRead())
-                            {
-                                report.LoadReportDefinition(stream);
-                            }
-                        }
-                        catch (Exception)
-                        {
-                            throw;
+                            report.LoadReportDefinition(stream);
                         }
                     }
                     else
